@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Configuration;
 using System.Net;
 using System.Net.Http;
 using System.ServiceModel;
@@ -77,6 +78,39 @@ namespace ZALTETEC
     public class Nomineereq
     {
         public GetNomineeDetailsReq GetNomineeDetailsReq { get; set; }
+    }
+
+    public class ReqHdr
+    {
+        public string ChannelId { get; set; }
+        public string ReqRefNum { get; set; }
+    }
+
+    public class ReqBody
+    {
+        public string AccountNumber { get; set; }
+    }
+
+    public class GetBankDetailsReq
+    {
+        public ReqHdr ReqHdr { get; set; }
+        public ReqBody ReqBody { get; set; }
+    }
+
+    public class bankdetailreq
+    {
+        public GetBankDetailsReq GetBankDetailsReq { get; set; }
+    }
+
+    public class CKYCWithOTPRequest
+    {
+        public string customerId { get; set; }
+        public otp otp { get; set; }
+    }
+
+    public class CustomerDetailsrequest
+    {
+        public string customerId { get; set; }
     }
     public class ProposalInfoReq
     {
@@ -170,7 +204,7 @@ namespace ZALTETEC
             string response = string.Empty;
             string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
-            string URL = "https://uat-api.bankgateway.example/app/uat/OTPContextualJSONWrapper/v1/SendOTP";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/OTPContextualJSONWrapper/v1/SendOTP";
             APIRequest Apircall = new APIRequest();
 
             try
@@ -223,7 +257,7 @@ namespace ZALTETEC
             string response = string.Empty;
             string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
-            string URL = "https://uat-api.bankgateway.example/app/uat/CustomerServices/V2/DirectDebit";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/CustomerServices/V2/DirectDebit";
             APIRequest Apircall = new APIRequest();
             string UserRefNo = string.Empty;
 
@@ -277,7 +311,7 @@ namespace ZALTETEC
             string key = "<ENCRYPTION_KEY>";
             DAL dal = new DAL();
             Hashtable ht = new Hashtable();
-            string URL = "https://uat-api.bankgateway.example/app/uat/enc/ESCROW/getTransactionStatus";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/ESCROW/getTransactionStatus";
             APIRequest Apircall = new APIRequest();
             try
             {
@@ -326,7 +360,7 @@ namespace ZALTETEC
             string response = string.Empty;
             string strREs = string.Empty;
             string key = "<ENCRYPTION_KEY>";
-            string URL = "https://uat-api.bankgateway.example/app/uat/enc/CustomerServices/GetCustomerDetailsOtpCKYC";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/CustomerServices/GetCustomerDetailsOtpCKYC";
             APIRequest Apircall = new APIRequest();
 
             try
@@ -372,7 +406,7 @@ namespace ZALTETEC
         {
             string strRequest = string.Empty;
             string strRes = string.Empty;
-            string URL = "https://uat-api.bankgateway.example/app/uat/enc/CustomerServices/GetBankDetails";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/CustomerServices/GetBankDetails";
             DAL dal = new DAL();
             string response = string.Empty;
             string response1 = string.Empty;
@@ -424,7 +458,7 @@ namespace ZALTETEC
         {
             string strRequest = string.Empty;
             string response1 = string.Empty;
-            string URL = "https://uat-api.bankgateway.example/app/uat/enc/nominee/GetNomineeDetails";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/nominee/GetNomineeDetails";
             DAL dal = new DAL();
             string response = string.Empty;
             string RESPONSE = string.Empty;
@@ -482,7 +516,7 @@ namespace ZALTETEC
             string response = string.Empty;
             string strREs = string.Empty;
             string key = "<ENCRYPTION_KEY>";
-            string URL = "https://uat-api.bankgateway.example/app/uat/enc/CustomerServices/GetCustomerDetailsCKYC";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/CustomerServices/GetCustomerDetailsCKYC";
             APIRequest Apircall = new APIRequest();
 
             try
@@ -544,7 +578,7 @@ namespace ZALTETEC
             string key = "<LEAD_ENCRYPTION_KEY>";
             string response1 = string.Empty;
             string Res = string.Empty;
-            string URL = "https://uat-api.bankgateway.example:443/app/uat/LeadStatus/v1/";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/LeadStatus/v1/";
             APIRequest Apircall = new APIRequest();
             int ID = 0;
             int ID1 = 0;
@@ -618,7 +652,7 @@ namespace ZALTETEC
             int ID = 0;
             int ID1 = 0;
             string Res = string.Empty;
-            string URL = "https://uat-api.bankgateway.example:443/app/uat/ProposalInfo/v1?enqp=";
+            string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/ProposalInfo/v1?enqp=";
             APIRequest Apircall = new APIRequest();
             string key = "<LEAD_ENCRYPTION_KEY>";
 

@@ -1,0 +1,66 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace ZALTETEC
+{
+    public static class encrypt_decrypt
+    {
+        public static string Encrypt(string text, string key)
+        {
+            using (Aes aes = Create(key, CipherMode.ECB))
+            {
+                byte[] plain = Encoding.UTF8.GetBytes(text);
+                return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
+            }
+        }
+
+        public static string Decrypt(string text, string key)
+        {
+            using (Aes aes = Create(key, CipherMode.ECB))
+            {
+                byte[] cipher = Convert.FromBase64String(text);
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(cipher, 0, cipher.Length));
+            }
+        }
+
+        // The random IV goes before the cipher bytes.
+        public static string EncryptCBC(string text, string key)
+        {
+            using (Aes aes = Create(key, CipherMode.CBC))
+            {
+                byte[] plain = Encoding.UTF8.GetBytes(text);
+                byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+                byte[] data = new byte[16 + cipher.Length];
+                aes.IV.CopyTo(data, 0);
+                cipher.CopyTo(data, 16);
+                return Convert.ToBase64String(data);
+            }
+        }
+
+        public static string DecryptCBC(string text, string key)
+        {
+            using (Aes aes = Create(key, CipherMode.CBC))
+            {
+                byte[] data = Convert.FromBase64String(text);
+                byte[] iv = new byte[16];
+                Array.Copy(data, iv, 16);
+                aes.IV = iv;
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 16, data.Length - 16));
+            }
+        }
+
+        // The AES key is the SHA-256 of the key text.
+        private static Aes Create(string key, CipherMode mode)
+        {
+            Aes aes = Aes.Create();
+            using (SHA256 sha = SHA256.Create())
+            {
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
+            }
+            aes.Mode = mode;
+            aes.Padding = PaddingMode.PKCS7;
+            return aes;
+        }
+    }
+}

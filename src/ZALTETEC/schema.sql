@@ -1,0 +1,25 @@
+CREATE DATABASE IF NOT EXISTS zaltetec;
+USE zaltetec;
+
+CREATE TABLE IF NOT EXISTS ServiceLog (
+    LogId INT AUTO_INCREMENT PRIMARY KEY,
+    Uri VARCHAR(2048) NOT NULL,
+    Request LONGTEXT,
+    Response LONGTEXT,
+    LoggedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+DELIMITER //
+
+CREATE OR REPLACE PROCEDURE sp_TPA_InsertServiceLog(IN RequestUri VARCHAR(2048), IN RequestMessage LONGTEXT)
+BEGIN
+    INSERT INTO ServiceLog (Uri, Request) VALUES (RequestUri, RequestMessage);
+    SELECT LAST_INSERT_ID();
+END //
+
+CREATE OR REPLACE PROCEDURE SP_UpdateLogs(IN Id INT, IN ResMessage LONGTEXT)
+BEGIN
+    UPDATE ServiceLog SET Response = ResMessage WHERE LogId = Id;
+END //
+
+DELIMITER ;
