@@ -6,6 +6,8 @@ namespace ZALTETEC
 {
     public static class encrypt_decrypt
     {
+        // ECB is the message format the gateway reads on its plain paths (SendOTP, DirectDebit,
+        // LeadStatus, ProposalInfo); its /enc/ paths take EncryptCBC below.
         public static string Encrypt(string text, string key)
         {
             using (Aes aes = Create(key, CipherMode.ECB))
