@@ -398,7 +398,7 @@ namespace ZALTETEC
             catch (Exception ex)
             {
 
-                return ex.Message; ;
+                return ex.Message;
             }
         }
 
