@@ -358,7 +358,7 @@ namespace ZALTETEC
             string strRequest = string.Empty;
             string response1 = string.Empty;
             string response = string.Empty;
-            string strREs = string.Empty;
+            string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
             string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/CustomerServices/GetCustomerDetailsOtpCKYC";
             APIRequest Apircall = new APIRequest();
@@ -381,18 +381,18 @@ namespace ZALTETEC
 
                 Apircall.callApi(URL, response, ref response1);
 
-                strREs = encrypt_decrypt.DecryptCBC(response1, key);
+                strRes = encrypt_decrypt.DecryptCBC(response1, key);
 
                 ht.Clear();
                 ht.Add("@Id", ID);
-                ht.Add("@ResMessage", strREs.ToString());
+                ht.Add("@ResMessage", strRes.ToString());
                 dal.execute_sprc("SP_UpdateLogs", ht);
 
                 ht.Clear();
                 ht.Add("@Id", ID1);
                 ht.Add("@ResMessage", response1.ToString());
                 dal.execute_sprc("SP_UpdateLogs", ht);
-                return strREs;
+                return strRes;
 
             }
             catch (Exception ex)
@@ -514,7 +514,7 @@ namespace ZALTETEC
             string strRequest = string.Empty;
             string response1 = string.Empty;
             string response = string.Empty;
-            string strREs = string.Empty;
+            string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
             string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/CustomerServices/GetCustomerDetailsCKYC";
             APIRequest Apircall = new APIRequest();
@@ -537,11 +537,11 @@ namespace ZALTETEC
 
                 Apircall.callApi(URL, response, ref response1);
 
-                strREs = encrypt_decrypt.DecryptCBC(response1, key);
+                strRes = encrypt_decrypt.DecryptCBC(response1, key);
 
                 ht.Clear();
                 ht.Add("@Id", ID);
-                ht.Add("@ResMessage", strREs.ToString());
+                ht.Add("@ResMessage", strRes.ToString());
                 dal.execute_sprc("SP_UpdateLogs", ht);
 
                 ht.Clear();
@@ -550,7 +550,7 @@ namespace ZALTETEC
                 dal.execute_sprc("SP_UpdateLogs", ht);
 
 
-                Message jsonResponse = WebOperationContext.Current.CreateTextResponse(strREs, "application/json; charset=utf-8", Encoding.UTF8);
+                Message jsonResponse = WebOperationContext.Current.CreateTextResponse(strRes, "application/json; charset=utf-8", Encoding.UTF8);
 
                 return jsonResponse;
 
