@@ -22,7 +22,7 @@ namespace ZALTETEC
             response = Body(Send(HttpMethod.Post, URL, request, null, null));
         }
 
-        public void APIRequestGetbanksDEtail(string URL, string request, ref string response)
+        public void APIRequestGetBankDetails(string URL, string request, ref string response)
         {
             response = Body(Send(HttpMethod.Post, URL, request, null, null));
         }

@@ -430,7 +430,7 @@ namespace ZALTETEC
                 ht.Add("@RequestMessage", response);
                 int ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.APIRequestGetbanksDEtail(URL, response, ref response1);
+                Apircall.APIRequestGetBankDetails(URL, response, ref response1);
 
                 strRes = encrypt_decrypt.DecryptCBC(response1, key);
 
