@@ -201,7 +201,7 @@ namespace ZALTETEC
             DAL dal = new DAL();
             Hashtable ht = new Hashtable();
             string response1 = string.Empty;
-            string response = string.Empty;
+            string encryptedRequest = string.Empty;
             string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
             string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/OTPContextualJSONWrapper/v1/SendOTP";
@@ -211,7 +211,7 @@ namespace ZALTETEC
             {
                 strRequest = new JavaScriptSerializer().Serialize(Req1);
 
-                response = encrypt_decrypt.Encrypt(strRequest, key);
+                encryptedRequest = encrypt_decrypt.Encrypt(strRequest, key);
 
                 ht.Clear();
                 ht.Add("@RequestUri", System.Web.HttpContext.Current.Request.Url.ToString());
@@ -220,10 +220,10 @@ namespace ZALTETEC
 
                 ht.Clear();
                 ht.Add("@RequestUri", URL.ToString());
-                ht.Add("@RequestMessage", response);
+                ht.Add("@RequestMessage", encryptedRequest);
                 int ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.SendOTPAPIRequest(URL, response, ref response1);
+                Apircall.SendOTPAPIRequest(URL, encryptedRequest, ref response1);
 
                 strRes = encrypt_decrypt.Decrypt(response1, key);
 
@@ -254,7 +254,7 @@ namespace ZALTETEC
             DAL dal = new DAL();
             Hashtable ht = new Hashtable();
             string response1 = string.Empty;
-            string response = string.Empty;
+            string encryptedRequest = string.Empty;
             string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
             string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/CustomerServices/V2/DirectDebit";
@@ -266,7 +266,7 @@ namespace ZALTETEC
                 UserRefNo = Req1.payment.userReferenceNumber;
                 strRequest = new JavaScriptSerializer().Serialize(Req1);
 
-                response = encrypt_decrypt.Encrypt(strRequest, key);
+                encryptedRequest = encrypt_decrypt.Encrypt(strRequest, key);
 
                 ht.Clear();
                 ht.Add("@RequestUri", System.Web.HttpContext.Current.Request.Url.ToString());
@@ -275,10 +275,10 @@ namespace ZALTETEC
 
                 ht.Clear();
                 ht.Add("@RequestUri", URL.ToString());
-                ht.Add("@RequestMessage", response);
+                ht.Add("@RequestMessage", encryptedRequest);
                 int ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.APIRequestEncrypted(URL, response, ref response1, UserRefNo);
+                Apircall.APIRequestEncrypted(URL, encryptedRequest, ref response1, UserRefNo);
 
                 strRes = encrypt_decrypt.Decrypt(response1, key);
 
@@ -305,7 +305,7 @@ namespace ZALTETEC
         public string GetTransactionReq(getTransactionStatusRequest Req1)
         {
             string strRequest = string.Empty;
-            string response = string.Empty;
+            string encryptedRequest = string.Empty;
             string response1 = string.Empty;
             string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
@@ -317,7 +317,7 @@ namespace ZALTETEC
             {
                 strRequest = new JavaScriptSerializer().Serialize(Req1);
 
-                response = encrypt_decrypt.EncryptCBC(strRequest, key);
+                encryptedRequest = encrypt_decrypt.EncryptCBC(strRequest, key);
 
                 ht.Clear();
                 ht.Add("@RequestUri", System.Web.HttpContext.Current.Request.Url.ToString());
@@ -329,7 +329,7 @@ namespace ZALTETEC
                 ht.Add("@RequestMessage", strRequest);
                 int ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.callApi(URL, response, ref response1);
+                Apircall.callApi(URL, encryptedRequest, ref response1);
 
                 strRes = encrypt_decrypt.DecryptCBC(response1, key);
 
@@ -357,7 +357,7 @@ namespace ZALTETEC
             Hashtable ht = new Hashtable();
             string strRequest = string.Empty;
             string response1 = string.Empty;
-            string response = string.Empty;
+            string encryptedRequest = string.Empty;
             string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
             string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/CustomerServices/GetCustomerDetailsOtpCKYC";
@@ -367,7 +367,7 @@ namespace ZALTETEC
             {
                 strRequest = new JavaScriptSerializer().Serialize(Req1);
 
-                response = encrypt_decrypt.EncryptCBC(strRequest, key);
+                encryptedRequest = encrypt_decrypt.EncryptCBC(strRequest, key);
 
                 ht.Clear();
                 ht.Add("@RequestUri", System.Web.HttpContext.Current.Request.Url.ToString());
@@ -376,10 +376,10 @@ namespace ZALTETEC
 
                 ht.Clear();
                 ht.Add("@RequestUri", URL.ToString());
-                ht.Add("@RequestMessage", response);
+                ht.Add("@RequestMessage", encryptedRequest);
                 int ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.callApi(URL, response, ref response1);
+                Apircall.callApi(URL, encryptedRequest, ref response1);
 
                 strRes = encrypt_decrypt.DecryptCBC(response1, key);
 
@@ -408,7 +408,7 @@ namespace ZALTETEC
             string strRes = string.Empty;
             string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/CustomerServices/GetBankDetails";
             DAL dal = new DAL();
-            string response = string.Empty;
+            string encryptedRequest = string.Empty;
             string response1 = string.Empty;
             string key = "<ENCRYPTION_KEY>";
             Hashtable ht = new Hashtable();
@@ -417,7 +417,7 @@ namespace ZALTETEC
             {
                 strRequest = new JavaScriptSerializer().Serialize(bankdetailreq);
 
-                response = encrypt_decrypt.EncryptCBC(strRequest, key);
+                encryptedRequest = encrypt_decrypt.EncryptCBC(strRequest, key);
 
 
                 ht.Clear();
@@ -427,10 +427,10 @@ namespace ZALTETEC
 
                 ht.Clear();
                 ht.Add("@RequestUri", URL.ToString());
-                ht.Add("@RequestMessage", response);
+                ht.Add("@RequestMessage", encryptedRequest);
                 int ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.APIRequestGetBankDetails(URL, response, ref response1);
+                Apircall.APIRequestGetBankDetails(URL, encryptedRequest, ref response1);
 
                 strRes = encrypt_decrypt.DecryptCBC(response1, key);
 
@@ -460,7 +460,7 @@ namespace ZALTETEC
             string response1 = string.Empty;
             string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/nominee/GetNomineeDetails";
             DAL dal = new DAL();
-            string response = string.Empty;
+            string encryptedRequest = string.Empty;
             string RESPONSE = string.Empty;
             string key = "<ENCRYPTION_KEY>";
             
@@ -470,7 +470,7 @@ namespace ZALTETEC
             {
                 strRequest = new JavaScriptSerializer().Serialize(nomineereq);
 
-                response = encrypt_decrypt.EncryptCBC(strRequest, key);
+                encryptedRequest = encrypt_decrypt.EncryptCBC(strRequest, key);
 
 
                 ht.Clear();
@@ -480,10 +480,10 @@ namespace ZALTETEC
 
                 ht.Clear();
                 ht.Add("@RequestUri", URL.ToString());
-                ht.Add("@RequestMessage", response);
+                ht.Add("@RequestMessage", encryptedRequest);
                 int ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.callApiNomineeDetail(URL, response, ref response1);
+                Apircall.callApiNomineeDetail(URL, encryptedRequest, ref response1);
 
                 RESPONSE = response1.Replace("200_", "");
 
@@ -513,7 +513,7 @@ namespace ZALTETEC
             Hashtable ht = new Hashtable();
             string strRequest = string.Empty;
             string response1 = string.Empty;
-            string response = string.Empty;
+            string encryptedRequest = string.Empty;
             string strRes = string.Empty;
             string key = "<ENCRYPTION_KEY>";
             string URL = ConfigurationManager.AppSettings["BankApiUrl"] + "/enc/CustomerServices/GetCustomerDetailsCKYC";
@@ -523,7 +523,7 @@ namespace ZALTETEC
             {
                 strRequest = new JavaScriptSerializer().Serialize(Req1);
 
-                response = encrypt_decrypt.EncryptCBC(strRequest, key);
+                encryptedRequest = encrypt_decrypt.EncryptCBC(strRequest, key);
 
                 ht.Clear();
                 ht.Add("@RequestUri", System.Web.HttpContext.Current.Request.Url.ToString());
@@ -532,10 +532,10 @@ namespace ZALTETEC
 
                 ht.Clear();
                 ht.Add("@RequestUri", URL.ToString());
-                ht.Add("@RequestMessage", response);
+                ht.Add("@RequestMessage", encryptedRequest);
                 int ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.callApi(URL, response, ref response1);
+                Apircall.callApi(URL, encryptedRequest, ref response1);
 
                 strRes = encrypt_decrypt.DecryptCBC(response1, key);
 
@@ -573,7 +573,7 @@ namespace ZALTETEC
             DAL dal = new DAL();
             Hashtable ht = new Hashtable();
             string strRequest = string.Empty;
-            string response = string.Empty;
+            string encryptedRequest = string.Empty;
             LeadRequest leadreq = new LeadRequest();
             string key = "<LEAD_ENCRYPTION_KEY>";
             string response1 = string.Empty;
@@ -594,7 +594,7 @@ namespace ZALTETEC
 
 
 
-                response = encrypt_decrypt.Encrypt(strRequest, key);
+                encryptedRequest = encrypt_decrypt.Encrypt(strRequest, key);
 
                 ht.Clear();
                 ht.Add("@RequestUri", System.Web.HttpContext.Current.Request.Url.ToString());
@@ -606,7 +606,7 @@ namespace ZALTETEC
                 ht.Add("@RequestMessage", "");
                 ID1 = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", ht);
 
-                Apircall.callLeadstatusApi(URL, response, ref response1);
+                Apircall.callLeadstatusApi(URL, encryptedRequest, ref response1);
 
                 ht.Clear();
                 ht.Add("@Id", ID1);
