@@ -33,9 +33,9 @@ namespace ZALTETEC
             {
                 byte[] plain = Encoding.UTF8.GetBytes(text);
                 byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
-                byte[] data = new byte[16 + cipher.Length];
+                byte[] data = new byte[aes.IV.Length + cipher.Length];
                 aes.IV.CopyTo(data, 0);
-                cipher.CopyTo(data, 16);
+                cipher.CopyTo(data, aes.IV.Length);
                 return Convert.ToBase64String(data);
             }
         }
@@ -45,10 +45,10 @@ namespace ZALTETEC
             using (Aes aes = Create(key, CipherMode.CBC))
             {
                 byte[] data = Convert.FromBase64String(text);
-                byte[] iv = new byte[16];
-                Array.Copy(data, iv, 16);
+                byte[] iv = new byte[aes.IV.Length];
+                Array.Copy(data, iv, iv.Length);
                 aes.IV = iv;
-                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 16, data.Length - 16));
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, iv.Length, data.Length - iv.Length));
             }
         }
 
